@@ -1,0 +1,545 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Maps a path fraction t from 0 to 1 onto linear, Bezier or Catmull-Rom segments made from the
+/// control points.
+/// </summary>
+[Serializable]
+public class BSplineInterpolator
+{
+	public enum BSplineType
+	{
+		linear,
+		bezier,
+		catMullRom
+	}
+
+	/// <summary>
+	/// Linear sampling caps t just under 1, so floor(t/num) never indexes past the last segment.
+	/// </summary>
+	public const float maxPerc = 0.9999f;
+
+	[SerializeField]
+	protected BSplineInterpolator.BSplineType _type;
+
+	[SerializeField]
+	private float[] sizes;
+
+	[SerializeField]
+	private float magnitude;
+
+	[SerializeField]
+	private int numSections;
+
+	[SerializeField]
+	private float num;
+
+	public bool closed;
+
+	[SerializeField]
+	protected SplinePoint[] pts;
+
+	[SerializeField]
+	protected bool _isReady;
+
+	public bool isReady
+	{
+		get
+		{
+			return this.points != null && this._isReady;
+		}
+		set
+		{
+			this._isReady = value;
+		}
+	}
+
+	public BSplineInterpolator.BSplineType type
+	{
+		get
+		{
+			return this._type;
+		}
+		set
+		{
+			this._type = value;
+		}
+	}
+
+	public void SetType(string t)
+	{
+		switch (t)
+		{
+		case "Linear":
+			this.type = BSplineInterpolator.BSplineType.linear;
+			break;
+		case "Bezier":
+			this.type = BSplineInterpolator.BSplineType.bezier;
+			break;
+		case "CatMullRom":
+			this.type = BSplineInterpolator.BSplineType.catMullRom;
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Setting points copies and pads the array first, then precomputes, so type and closed must
+	/// already be set at that moment.
+	/// </summary>
+	public SplinePoint[] points
+	{
+		get
+		{
+			return this.pts;
+		}
+		set
+		{
+			this.pts = this.Wrap(value);
+			this.Precompute();
+			this.isReady = true;
+		}
+	}
+
+	private SplinePoint[] Wrap(SplinePoint[] path)
+	{
+		if (this.type == BSplineInterpolator.BSplineType.bezier || this.type == BSplineInterpolator.BSplineType.linear)
+		{
+			SplinePoint[] array = new SplinePoint[path.Length];
+			for (int i = 0; i < path.Length; i++)
+			{
+				array[i] = path[i].Clone();
+			}
+			return array;
+		}
+		if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		{
+			// Closed Catmull-Rom pads with path[n-2] at the front and path[1] at the end. This
+			// needs at least two points and the last point to equal the first.
+			if (this.closed)
+			{
+				SplinePoint[] array2 = new SplinePoint[path.Length + 2];
+				array2[0] = path[path.Length - 2].Clone();
+				for (int j = 0; j < path.Length; j++)
+				{
+					array2[j + 1] = path[j].Clone();
+				}
+				array2[path.Length + 1] = path[1].Clone();
+				return array2;
+			}
+			// An open curve repeats its end points as phantom neighbours, so the curve passes
+			// through every real point.
+			SplinePoint[] array3 = new SplinePoint[path.Length + 2];
+			array3[0] = path[0].Clone();
+			for (int k = 0; k < path.Length; k++)
+			{
+				array3[k + 1] = path[k].Clone();
+			}
+			array3[path.Length + 1] = path[path.Length - 1].Clone();
+			return array3;
+		}
+		else
+		{
+			SplinePoint[] array4 = new SplinePoint[path.Length];
+			for (int l = 0; l < path.Length; l++)
+			{
+				array4[l] = path[l].Clone();
+			}
+			return array4;
+		}
+	}
+
+	/// <summary>
+	/// magnitude is only ever added to and never reset, so calling this a second time on the same
+	/// object doubles it.
+	/// </summary>
+	public void Precompute()
+	{
+		if (this.type == BSplineInterpolator.BSplineType.bezier)
+		{
+			this.numSections = this.pts.Length - 1;
+			// A Bezier path uses groups of 3n+1 points. With 7 points there are 2 curves and num
+			// is 0.5.
+			this.num = 1f / ((float)(this.pts.Length - 1) / 3f);
+			this.sizes = new float[this.pts.Length - 1];
+			for (int i = 0; i < this.pts.Length - 1; i++)
+			{
+				float num = (this.pts[i + 1].position - this.pts[i].position).magnitude;
+				this.sizes[i] = num;
+				this.magnitude += num;
+				this.pts[i].pos = this.GetPathPercFromSplinePoint(i);
+			}
+		}
+		else if (this.type == BSplineInterpolator.BSplineType.linear)
+		{
+			this.numSections = this.pts.Length - 1;
+			this.num = 1f / (float)this.numSections;
+			this.sizes = new float[this.pts.Length - 1];
+			for (int j = 0; j < this.pts.Length - 1; j++)
+			{
+				float num2 = (this.pts[j + 1].position - this.pts[j].position).magnitude;
+				this.sizes[j] = num2;
+				this.magnitude += num2;
+				this.pts[j].pos = this.GetPathPercFromSplinePoint(j);
+			}
+		}
+		if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		{
+			// The two padding points are not sections. Five real points give 7 wrapped points and
+			// 4 sections.
+			this.numSections = this.pts.Length - 3;
+			this.num = 1f / (float) this.numSections;
+			this.sizes = new float[this.pts.Length - 1];
+			for (int k = 0; k < this.pts.Length - 1; k++)
+			{
+				float num3 = (this.pts[k + 1].position - this.pts[k].position).magnitude;
+				this.sizes[k] = num3;
+				this.magnitude += num3;
+				// k-1 offsets for the front padding point, so the first real point gets 0 and the
+				// padding point gets a negative value.
+				this.pts[k].pos = this.GetPathPercFromSplinePoint(k - 1);
+			}
+		}
+	}
+
+	private bool GetSplinePointIntervalLinear(float t, out SplinePoint[] splinePoints)
+	{
+		splinePoints = new SplinePoint[2];
+		float num = t / this.num;
+		int num2 = Mathf.FloorToInt(num);
+		splinePoints[0] = this.pts[num2];
+		splinePoints[1] = this.pts[num2 + 1];
+		return true;
+	}
+
+	public SplinePoint InterpolateLinear(float t)
+	{
+		if (t > maxPerc)
+		{
+			t = maxPerc;
+		}
+		float num = t / this.num;
+		int num2 = Mathf.FloorToInt(num);
+		t = num - Mathf.Floor(num);
+		Vector3 start = this.pts[num2].position;
+		Vector3 end = this.pts[num2 + 1].position;
+		Vector3 up = Vector3.Slerp(this.pts[num2].up, this.pts[num2 + 1].up, t);
+		Vector3 pos = Vector3.Lerp(start, end, t);
+		return new SplinePoint(pos, up);
+	}
+
+	private float GetPathPercFromLinear(int pointNum)
+	{
+		return (float)pointNum * num;
+	}
+
+	private float GetPathPercFromCatmullRom(int pointNum)
+	{
+		return (float)pointNum * num;
+	}
+
+	private float GetPathPercFromSplinePointBezier(int pointNum)
+	{
+		return (float)pointNum * num / 3f;
+	}
+
+	private bool GetSplinePointIntervalBezier(float t, out SplinePoint[] splinePoints)
+	{
+		// The cap is 0.999 so that the index + 3 read stays inside the array.
+		if (t > 0.999f)
+		{
+			t = 0.999f;
+		}
+		splinePoints = new SplinePoint[2];
+		float num = t / this.num;
+		int num2 = Mathf.FloorToInt(num) * 3;
+		splinePoints[0] = this.pts[num2];
+		splinePoints[1] = this.pts[num2 + 3];
+		return true;
+	}
+
+	public SplinePoint InterpolateBezier(float t)
+	{
+		if (t > 0.999f)
+		{
+			t = 0.999f;
+		}
+
+		float num = t / this.num;
+		int index = Mathf.FloorToInt(num) * 3;
+		t = num - Mathf.Floor(num);
+		Vector3 start = this.pts[index].position;
+		Vector3 tangaentFunctionsStart = this.pts[index + 1].position;
+		Vector3 tangaentFunctionsEnd = this.pts[index + 2].position;
+		Vector3 end = this.pts[index + 3].position;
+		float num2 = 1f - t;
+		float num3 = num2 * num2;
+		float num4 = num3 * num2;
+		float num5 = t * t;
+		float num6 = num5 * t;
+		Vector3 up = Vector3.Slerp(this.pts[index].up, this.pts[index + 3].up, t);
+		Vector3 pos = num4 * start + 3f * num3 * t * tangaentFunctionsStart + 3f * num2 * num5 * tangaentFunctionsEnd + num6 * end;
+		return new SplinePoint(pos, up);
+	}
+
+	private bool GetSplinePointIntervalCatMulRom(float t, out SplinePoint[] splinePoints)
+	{
+		splinePoints = new SplinePoint[2];
+		int num = Mathf.Min(Mathf.FloorToInt(t * (float) this.numSections), this.numSections - 1);
+		splinePoints[0] = this.pts[num + 1];
+		splinePoints[1] = this.pts[num + 2];
+		return true;
+	}
+
+	public SplinePoint InterpolateCatMulRom(float t)
+	{
+		// The section index is capped at numSections-1, so t = 1 evaluates the last section at
+		// local time 1 and does not read past the end.
+		int num = Mathf.Min(Mathf.FloorToInt(t * (float)this.numSections), this.numSections - 1);
+		float num2 = t * (float)this.numSections - (float)num;
+		Vector3 vector = this.pts[num].position;
+		Vector3 vector2 = this.pts[num + 1].position;
+		Vector3 vector3 = this.pts[num + 2].position;
+		Vector3 vector4 = this.pts[num + 3].position;
+		Vector3 up = Vector3.Lerp(this.pts[num + 1].up, this.pts[num + 2].up, num2);
+		Vector3 pos = 0.5f * ((-vector + 3f * vector2 - 3f * vector3 + vector4) * (num2 * num2 * num2) + (2f * vector - 5f * vector2 + 4f * vector3 - vector4) * (num2 * num2) + (-vector + vector3) * num2 + 2f * vector2);
+		return new SplinePoint(pos, up);
+	}
+
+	public static float SafeValue(float t, bool clamp = true, bool loop = true)
+	{
+		if (clamp)
+		{
+			t = Mathf.Clamp01(t);
+		}
+		else
+		{
+			if (t > 1f)
+			{
+				if (loop)
+				{
+					// Wrapping leaves an exact 1 unchanged, because only values strictly above 1
+					// are reduced.
+					while (t > 1f)
+					{
+						t -= 1f;
+					}
+				}
+				else
+				{
+					t = 1f;
+				}
+			}
+			if (t < 0f)
+			{
+				if (loop)
+				{
+					while (t < 0f)
+					{
+						t += 1f;
+					}
+				}
+				else
+				{
+					t = 0f;
+				}
+			}
+		}
+		return t;
+	}
+
+	public SplinePoint findNearestSplinePoint(Vector3 objectPosition, float sPos = 0f, float stepDistance = 2f, float smooth = 1000f)
+	{
+		float num = sPos;
+		SplinePoint sp = this.Interpolate(num, false, false);
+		SplinePoint result = sp;
+		float num2 = Vector3.Distance(objectPosition, result.position);
+		bool flag = false;
+		// With the values passed here, the stepping call clamps pos at 1 and sets flag, so the
+		// loop ends there. It costs about stepDistance/arc-length * smooth steps or fewer.
+		while (num < 1f || !flag)
+		{
+			SplinePoint splinePoint = this.Interpolate(sp.position, ref num, ref flag, stepDistance, smooth, 1f, false);
+			float num3 = Vector3.Distance(objectPosition, splinePoint.position);
+			if (num3 < num2)
+			{
+				result = splinePoint;
+				num2 = num3;
+			}
+			sp = splinePoint;
+		}
+		return result;
+	}
+
+	public SplinePoint Interpolate(float t, bool clamp = true, bool loop = true)
+	{
+		t = BSplineInterpolator.SafeValue(t, clamp, loop);
+		SplinePoint splinePoint = null;
+		if (this.type == BSplineInterpolator.BSplineType.bezier)
+		{
+			splinePoint = this.InterpolateBezier(t);
+		}
+		else if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		{
+			splinePoint = this.InterpolateCatMulRom(t);
+		}
+		else if (this.type == BSplineInterpolator.BSplineType.linear)
+		{
+			splinePoint = this.InterpolateLinear(t);
+		}
+		if (splinePoint != null)
+		{
+			splinePoint.pos = t;
+		}
+		return splinePoint;
+	}
+
+	public float GetPathPercFromSplinePoint(int pointNum)
+	{
+		float result = 0f;
+		if (this.type == BSplineInterpolator.BSplineType.bezier)
+		{
+			result = this.GetPathPercFromSplinePointBezier(pointNum);
+		}
+		else if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		{
+			result = this.GetPathPercFromCatmullRom(pointNum);
+		}
+		else if (this.type == BSplineInterpolator.BSplineType.linear)
+		{
+			result = this.GetPathPercFromLinear(pointNum);
+		}
+		return result;
+	}
+
+	public bool GetSplinePointInterval(float t, out SplinePoint[] splinePoints)
+	{
+		if (this.type == BSplineInterpolator.BSplineType.bezier)
+		{
+			return this.GetSplinePointIntervalBezier(t, out splinePoints);
+		}
+		if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		{
+			return this.GetSplinePointIntervalCatMulRom(t, out splinePoints);
+		}
+		if (this.type == BSplineInterpolator.BSplineType.linear)
+		{
+			return this.GetSplinePointIntervalLinear(t, out splinePoints);
+		}
+		splinePoints = null;
+		return false;
+	}
+
+	/// <summary>
+	/// Moves from currentPosition by up to speed world units along the curve. It samples forward in
+	/// steps of 1/smoothnessFactor and then walks the remaining distance straight toward the next
+	/// sample.
+	/// </summary>
+	public SplinePoint Interpolate(Vector3 currentPosition, ref float percPath, ref bool end, float speed = 1f, float smoothnessFactor = 100f, float sign = 1f, bool loop = true)
+	{
+		end = false;
+		if (percPath > 1f)
+		{
+			end = true;
+			if (loop)
+			{
+				while (percPath > 1f)
+				{
+					percPath -= 1f;
+				}
+			}
+			else
+			{
+				percPath = 1f;
+			}
+		}
+		if (percPath < 0f)
+		{
+			end = true;
+			if (loop)
+			{
+				while (percPath < 0f)
+				{
+					percPath += 1f;
+				}
+			}
+			else
+			{
+				percPath = 0f;
+				end = true;
+			}
+		}
+		percPath = Mathf.Clamp01(percPath);
+		SplinePoint splinePoint = this.Interpolate(percPath, true, true);
+		float num = (splinePoint.position - currentPosition).magnitude;
+		// The percPath < 1 check stops forward stepping at the end of the curve. A negative sign,
+		// moving backward, is stopped only by its own clamps.
+		while (num <= speed && percPath < 1f)
+		{
+			currentPosition = splinePoint.position;
+			speed -= num;
+			percPath += 1f / smoothnessFactor * sign;
+			if (percPath > 1f)
+			{
+				if (loop)
+				{
+					percPath -= 1f;
+				}
+				else
+				{
+					percPath = 1f;
+				}
+				end = true;
+			}
+			if (percPath < 0f)
+			{
+				if (loop)
+				{
+					percPath += 1f;
+				}
+				else
+				{
+					percPath = 0f;
+				}
+				end = true;
+			}
+			splinePoint = this.Interpolate(percPath, true, true);
+			num = (splinePoint.position - currentPosition).magnitude;
+		}
+		// At most speed is moved toward the sample that is still out of reach, so the movement per
+		// call never exceeds speed.
+		if (num != 0f)
+		{
+			currentPosition = Vector3.MoveTowards(currentPosition, splinePoint.position, speed);
+		}
+		return new SplinePoint(currentPosition, splinePoint.up, percPath);
+	}
+
+	public SplinePoint Interpolate(Vector3 currentPosition, ref float percPath, ref bool endLoop, ref Quaternion rotation, ref Vector3 direction, float maxSpeed = 1f, float smoothnessFactor = 100f)
+	{
+		SplinePoint splinePoint = this.Interpolate(currentPosition, ref percPath, ref endLoop, maxSpeed, smoothnessFactor, 1f, true);
+		this.ComputeRotation(currentPosition, splinePoint, ref rotation, ref direction);
+		return splinePoint;
+	}
+
+	public void ComputeRotation(Vector3 lastPosition, SplinePoint result, ref Quaternion rotation, ref Vector3 direction)
+	{
+		if (result == null)
+		{
+			rotation = Quaternion.identity;
+			return;
+		}
+		// Rotation changes only after a move of more than 0.01. This keeps LookRotation from
+		// getting a zero or jittery direction while the object stands still.
+		if (!CompareVectors(ref result.position, ref lastPosition, 0.01f))
+		{
+			direction = (result.position - lastPosition).normalized;
+			rotation = Quaternion.LookRotation(direction, result.up);
+		}
+	}
+
+	private bool CompareVectors(ref Vector3 vectorOne, ref Vector3 vectorTwo, float percentageDifferenceAllowed = 0.01f)
+	{
+		return (vectorOne - vectorTwo).magnitude <= percentageDifferenceAllowed;
+	}
+}
