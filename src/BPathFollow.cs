@@ -117,10 +117,9 @@ public class BPathFollow : MonoBehaviour, VelocityInfo {
 	
 	private void Start ()
 	{
-		// Reset runs before startVelocity is captured, so on the first call Reset sets velocity to
-		// 0 and the captured startVelocity is then 0 too.
-		Reset ();
+		// startVelocity is kept first, since Reset sets velocity back to it.
 		startVelocity = velocity;
+		Reset ();
 	}
 	
 	

@@ -12,7 +12,8 @@ public class BSplineInterpolator
 	{
 		linear,
 		bezier,
-		catMullRom
+		catMullRom,
+		bSpline
 	}
 
 	/// <summary>
