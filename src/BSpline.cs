@@ -224,13 +224,13 @@ public class BSpline : MonoBehaviour
                 if (i==0){
 
                     pointsList.Add(nodes[i].splinePoint);
-                    pointsList.Add(nodes[i].GetControlSplinePoint(0));
+                    pointsList.Add(nodes[i].GetControlSplinePoint(1));
 
                 } else if (i==npoints-1) {
 
                     if (closed){
 
-                        pointsList.Add(nodes[0].GetControlSplinePoint(1));
+                        pointsList.Add(nodes[0].GetControlSplinePoint(0));
                         pointsList.Add(nodes[0].splinePoint);
                     }else{
                         // Open bezier: the last node adds only its incoming control and its

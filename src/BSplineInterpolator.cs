@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Maps a path fraction t from 0 to 1 onto linear, Bezier or Catmull-Rom segments made from the
-/// control points.
+/// Maps a path fraction t from 0 to 1 onto linear, Bezier, Catmull-Rom or B-spline segments made
+/// from the control points.
 /// </summary>
 [Serializable]
 public class BSplineInterpolator
@@ -184,10 +184,10 @@ public class BSplineInterpolator
 				this.pts[j].pos = this.GetPathPercFromSplinePoint(j);
 			}
 		}
-		if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		if (this.type == BSplineInterpolator.BSplineType.catMullRom || this.type == BSplineInterpolator.BSplineType.bSpline)
 		{
 			// The two padding points are not sections. Five real points give 7 wrapped points and
-			// 4 sections.
+			// 4 sections; a B-spline of n points has n - 3 sections.
 			this.numSections = this.pts.Length - 3;
 			this.num = 1f / (float) this.numSections;
 			this.sizes = new float[this.pts.Length - 1];
@@ -307,6 +307,20 @@ public class BSplineInterpolator
 		return new SplinePoint(pos, up);
 	}
 
+	/// <summary>
+	/// Uniform cubic B-spline: section i blends points i to i+3, and its interval is points i+1
+	/// and i+2.
+	/// </summary>
+	public SplinePoint InterpolateBSpline(float t)
+	{
+		int num = Mathf.Min(Mathf.FloorToInt(t * (float)this.numSections), this.numSections - 1);
+		float u = t * (float)this.numSections - (float)num;
+		float v = 1f - u;
+		Vector3 pos = (v * v * v * this.pts[num].position + (3f * u * u * u - 6f * u * u + 4f) * this.pts[num + 1].position + (-3f * u * u * u + 3f * u * u + 3f * u + 1f) * this.pts[num + 2].position + u * u * u * this.pts[num + 3].position) / 6f;
+		Vector3 up = Vector3.Lerp(this.pts[num + 1].up, this.pts[num + 2].up, u);
+		return new SplinePoint(pos, up);
+	}
+
 	public static float SafeValue(float t, bool clamp = true, bool loop = true)
 	{
 		if (clamp)
@@ -388,6 +402,10 @@ public class BSplineInterpolator
 		{
 			splinePoint = this.InterpolateLinear(t);
 		}
+		else if (this.type == BSplineInterpolator.BSplineType.bSpline)
+		{
+			splinePoint = this.InterpolateBSpline(t);
+		}
 		if (splinePoint != null)
 		{
 			splinePoint.pos = t;
@@ -402,7 +420,7 @@ public class BSplineInterpolator
 		{
 			result = this.GetPathPercFromSplinePointBezier(pointNum);
 		}
-		else if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		else if (this.type == BSplineInterpolator.BSplineType.catMullRom || this.type == BSplineInterpolator.BSplineType.bSpline)
 		{
 			result = this.GetPathPercFromCatmullRom(pointNum);
 		}
@@ -419,7 +437,7 @@ public class BSplineInterpolator
 		{
 			return this.GetSplinePointIntervalBezier(t, out splinePoints);
 		}
-		if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		if (this.type == BSplineInterpolator.BSplineType.catMullRom || this.type == BSplineInterpolator.BSplineType.bSpline)
 		{
 			return this.GetSplinePointIntervalCatMulRom(t, out splinePoints);
 		}

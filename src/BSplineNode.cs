@@ -135,6 +135,13 @@ public class BSplineNode : MonoBehaviour
             Gizmos.DrawWireCube(GetControlPosition(1), new Vector3(0.2f, 0.2f, 0.2f));
         }
 
+        ReportChange();
+    }
+
+    /// <summary>
+    /// Tells the spline when the node or a control moved or the node turned.
+    /// </summary>
+    void ReportChange(){
         // Rotation is checked only when nothing moved, but both reset the stored state.
         bool hasChanged=CheckPositionChange();
         if(!hasChanged) {
@@ -195,8 +202,7 @@ public class BSplineNode : MonoBehaviour
     void Update()
     {
         if (checkUpdate){
-            CheckPositionChange();
-            CheckRotationChange();
+            ReportChange();
         }
     }
 }
