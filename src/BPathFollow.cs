@@ -212,6 +212,24 @@ public class BPathFollow : MonoBehaviour, VelocityInfo {
 	}
 	
 	
+	/// <summary>
+	/// Sent by BTriggerListener at a bridge's "start": leaves this path and follows the secondary
+	/// one from its start.
+	/// </summary>
+	public void SetStartBridge (BSplineBridge bridge) {
+		path = bridge.secondaryPath;
+		pathPerc = 0;
+	}
+	
+	/// <summary>
+	/// Sent at a bridge's "end": goes back onto the primary path where it passes endPrimaryNode.
+	/// </summary>
+	public void SetEndBridge (BSplineBridge bridge) {
+		path = bridge.primaryPath;
+		pathPerc = path.GetInterpolator ().findNearestSplinePoint (bridge.endPrimaryNode.transform.position, 0f, 0.1f).pos;
+	}
+	
+	
 	void OnDrawGizmos ()
 	{
 		if (canGizmo) {

@@ -49,18 +49,13 @@ public class SetVisibilityByFollowPosition : MonoBehaviour
 		for (int i = 0; i < visibilityRanges.Count; i++)
 		{
 			VisibilityRange visibilityRange = visibilityRanges[i];
-			// Ranges are tested only on open paths, so with a closed path and a non-empty list the
-			// result is always false.
-			if (!pathFollower.path.closed)
+			float num = visibilityRange.startPosition - visibilityRange.rearExtension;
+			float num2 = visibilityRange.startPosition + visibilityRange.frontExtension;
+			// Both ends are inclusive, on open and closed paths alike. With start 0.5, rear 0.1 and
+			// front 0.2, it is visible for positions from 0.4 to 0.7.
+			if (pos >= num && pos <= num2)
 			{
-				float num = visibilityRange.startPosition - visibilityRange.rearExtension;
-				float num2 = visibilityRange.startPosition + visibilityRange.frontExtension;
-				// Both ends are inclusive. With start 0.5, rear 0.1 and front 0.2, it is visible
-				// for positions from 0.4 to 0.7.
-				if (pos >= num && pos <= num2)
-				{
-					return true;
-				}
+				return true;
 			}
 		}
 		return false;
