@@ -24,8 +24,7 @@ public class BPathRenderMeshInstance : BPathRenderBase {
 	}
 	
 	/// <summary>
-	/// Destroys the objects but never clears the list, so destroyed entries stay in objectsList and
-	/// later generations append after them.
+	/// Destroys the objects of the last generation and empties objectsList for the next.
 	/// </summary>
 	protected void DestroyOBjectInList ()
 	{
@@ -35,6 +34,7 @@ public class BPathRenderMeshInstance : BPathRenderBase {
 			DestroyImmediate(g);
 			
 		}
+		objectsList.Clear();
 	}
 	
 	

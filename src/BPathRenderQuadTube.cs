@@ -55,12 +55,11 @@ public class BPathRenderQuadTube : BPathRenderBase {
 			
 			int pointLen  = percorso.Length;
 			int numVertici = pointLen*(4);
-			// Four extra vertices are reserved for closed splines, but the loop below never fills
-			// them, so they stay at the origin.
+			// For a closed spline the first four vertices are repeated at the end so the last
+			// segment joins back to the start.
 			if (spline.closed) numVertici+=4;
-			// Eight triangles per segment need 24 indices, so (numVertici-1)*2*3 is larger than
-			// the 24*(pointLen-1) actually written; the unwritten indices remain 0.
-			int totVerticiSectionQuad = (numVertici - 1)*2;
+			// Eight triangles per segment between consecutive groups of four corners.
+			int totVerticiSectionQuad = (numVertici/4 - 1)*8;
 			int trianglesSectionQuad = totVerticiSectionQuad * 3 ;
 	   
 			
@@ -138,6 +137,14 @@ public class BPathRenderQuadTube : BPathRenderBase {
 
 			}
 			
+			if(spline.closed){
+				for (int k = 0; k < 4; k++) {
+					newVertices[baseVertIndex] = newVertices[k];
+					uvs [baseVertIndex] = new Vector2 (uvs[k].x, uvFromPoint); baseVertIndex++;
+				}
+				
+				pointLen++;
+			}
 		 
 
 			int bottonSectionQuad = 0;
