@@ -47,11 +47,10 @@ public class BButton : MonoBehaviour {
 			if(!con){
 				return;
 			}
-			// Raised before currentFinger is assigned, so OnPress listeners receive the previous
-			// value, normally -1, not this finger.
-			RaisePress(fingerPos);
-			
+			// Assigned first, so OnPress listeners receive this finger.
 			currentFinger = fingerIndex;
+			
+			RaisePress(fingerPos);
         }
 	}
 	
