@@ -18,7 +18,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) => Host.Destroy(obj);
         public static Object Instantiate(Object original) => Host.Instantiate((GameObject)original);
         internal Object Copy() => (Object)MemberwiseClone();
-        public override string ToString() => name;
     }
 
     public sealed class GameObject : Object
@@ -83,7 +82,6 @@ namespace UnityEngine
         public Collider collider => GetComponent<Collider>();
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
     }
