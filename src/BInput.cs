@@ -87,14 +87,13 @@ public class BInput : MonoBehaviour
         {
 			Touch t = Input.GetTouch(i);
 			
-            // Stationary and Canceled phases raise nothing, so a canceled touch never sends an up
-            // event to listeners.
+            // Stationary raises nothing; a canceled touch ends as an ended one does.
             if (t.phase == TouchPhase.Began)
             {
 				RaiseTouchDown(t.fingerId, t.position);
               
             }
-            else if (t.phase == TouchPhase.Ended)
+            else if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
             {			
 				RaiseTouchUp(t.fingerId, t.position, t.deltaTime);             
             }

@@ -40,10 +40,8 @@ public class BInputController : MonoBehaviour
 
     void RemoveToDictionary(string id, BInputController valore)
     {
-        if (dictionary.ContainsKey(id))
+        if (dictionary.ContainsKey(id) && dictionary[id] == valore)
         {
-			// Removes by name alone, so unregistering one instance also drops another that took
-			// over the same name.
 			dictionary.Remove(id);
         }
     }

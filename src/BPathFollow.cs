@@ -172,9 +172,9 @@ public class BPathFollow : MonoBehaviour, VelocityInfo {
 		direction = p1.optionalDirection = BSpline.GetDirection (p1.position, p2.position);
 		p1.optionalRightDirection = Vector3.Cross (direction, Vector3.up).normalized;
 		
-		transform.position = pathPosition = p1.position;
+		transform.position = pathPosition = lastPosition = p1.position;
 		
-		transform.rotation = Quaternion.LookRotation (p1.optionalDirection, Vector3.up);
+		transform.rotation = rotazione = Quaternion.LookRotation (p1.optionalDirection, Vector3.up);
 		
 	}
 	
@@ -262,7 +262,7 @@ public class BPathFollow : MonoBehaviour, VelocityInfo {
 		// This local direction shadows the field, so editor previews never change the direction
 		// the runtime Update uses.
 		Vector3 direction = (transform.position - pos).normalized;
-		Quaternion rotazione = Quaternion.identity;
+		Quaternion rotazione = transform.rotation;
 		path.GetInterpolator ().ComputeRotation (lastPosition, new SplinePoint (pos, p.up), ref rotazione, ref direction);
 
 
@@ -359,7 +359,7 @@ public class BPathFollow : MonoBehaviour, VelocityInfo {
 				pos+=rightOffset*leftOffset;
 			}
 			
-			if (upOffset != 0) {
+			if (upOffset != 0 && !useGravity) {
 				pos += p.up * upOffset;
 			}
 			

@@ -41,6 +41,7 @@ public class BPathLightProbeProjector : MonoBehaviour {
 			Vector3 pos = path.transform.position + sp.position +sp.up*upDistanceFromPath ;
 			lightPositions.Add(pos);
 		}
+		lightProbeGroup.probePositions = lightPositions.ConvertAll (p => lightProbeGroup.transform.InverseTransformPoint (p)).ToArray ();
 	} 
 
 	

@@ -39,7 +39,7 @@ public class BSpline : MonoBehaviour
 
         ResetAll();
         type=splineToClone.type;
-        closed=splineToClone.closed;
+        _closed=splineToClone.closed;
         nodes=GetBSplineInstances();
         for (int i=0;i<splineToClone.nodes.Length;i++){
             BSplineNode nodeToClone=splineToClone.nodes[i];
@@ -143,8 +143,8 @@ public class BSpline : MonoBehaviour
                 nodes[i].pathPerc=perc;
                 nodes[i].Setup();
             }
-            ComputePoints();
         }
+        ComputePoints();
 
     }
 
@@ -306,6 +306,7 @@ public class BSpline : MonoBehaviour
         if (pointsList.Count > 0){
             interpolator.points=points;
             foreach (var pathRenderer in bPathRenderers){
+                pathRenderer.Setup();
                 pathRenderer.GenerateMesh(false);
             }
 
@@ -315,6 +316,7 @@ public class BSpline : MonoBehaviour
     public void GeneratePath(){
         // Takes nodesList as the order of truth, so it must already be in path order.
         nodes=nodesList.ToArray();
+        for (int i=0;i<nodes.Length;i++) nodes[i].num=i;
         ComputePoints();
     }
 
@@ -375,8 +377,8 @@ public class BSpline : MonoBehaviour
             t=nodes[nodes.Length-1].transform;
         }
         goNode.transform.parent=this.transform;
-        goNode.transform.localPosition=t.localPosition+this.transform.InverseTransformDirection(t.forward);
-        goNode.transform.localRotation=t.localRotation;
+        goNode.transform.localPosition=this.transform.InverseTransformPoint(t.position)+this.transform.InverseTransformDirection(t.forward);
+        goNode.transform.localRotation=Quaternion.Inverse(this.transform.rotation)*t.rotation;
         goNode.transform.localScale=Vector3.one;
         // Named from the child count so, with the new child included, the name keeps sort order
         // after the existing nodes.
@@ -546,7 +548,7 @@ public class BSpline : MonoBehaviour
         SplinePoint p2 = interpolator.Interpolate(startPos + 0.0001f, true, true);
 
         Vector3 lastPosition = p1.position;
-        Quaternion lastRot=Quaternion.identity;
+        Quaternion lastRot=Quaternion.LookRotation(p2.position-p1.position, p1.up);
         Vector3 lastDir=(p2.position-p1.position).normalized;
         float pathPosition=distance;
 
@@ -555,7 +557,9 @@ public class BSpline : MonoBehaviour
         while (!finished && currentPos <= endPos)
         {
 
-            SplinePoint p = interpolator.Interpolate(lastPosition, ref currentPos, ref finished,ref lastRot,ref lastDir, distance,smootValue);
+            SplinePoint p = interpolator.Interpolate(lastPosition, ref currentPos, ref finished,ref lastRot,ref lastDir, distance,smootValue,false);
+            // On a closed path the end is the start again, where the renderers join the seam.
+            if (finished && closed) break;
             retList.Add(new SplinePointPath(p.position-transform.position, p.up, lastRot,lastDir,pathPosition,currentPos));
             lastPosition = p.position;
             pathPosition+=distance;

@@ -113,10 +113,10 @@ public class BSplineInterpolator
 			}
 			return array;
 		}
-		if (this.type == BSplineInterpolator.BSplineType.catMullRom)
+		if (this.type == BSplineInterpolator.BSplineType.catMullRom || this.type == BSplineInterpolator.BSplineType.bSpline && this.closed)
 		{
-			// Closed Catmull-Rom pads with path[n-2] at the front and path[1] at the end. This
-			// needs at least two points and the last point to equal the first.
+			// Closed Catmull-Rom and B-spline pad with path[n-2] at the front and path[1] at the
+			// end. This needs at least two points and the last point to equal the first.
 			if (this.closed)
 			{
 				SplinePoint[] array2 = new SplinePoint[path.Length + 2];
@@ -206,7 +206,7 @@ public class BSplineInterpolator
 	private bool GetSplinePointIntervalLinear(float t, out SplinePoint[] splinePoints)
 	{
 		splinePoints = new SplinePoint[2];
-		float num = t / this.num;
+		float num = Mathf.Min(t, maxPerc) / this.num;
 		int num2 = Mathf.FloorToInt(num);
 		splinePoints[0] = this.pts[num2];
 		splinePoints[1] = this.pts[num2 + 1];
@@ -457,7 +457,7 @@ public class BSplineInterpolator
 	public SplinePoint Interpolate(Vector3 currentPosition, ref float percPath, ref bool end, float speed = 1f, float smoothnessFactor = 100f, float sign = 1f, bool loop = true)
 	{
 		end = false;
-		if (percPath > 1f)
+		if (percPath >= 1f)
 		{
 			end = true;
 			if (loop)
@@ -498,7 +498,7 @@ public class BSplineInterpolator
 			currentPosition = splinePoint.position;
 			speed -= num;
 			percPath += 1f / smoothnessFactor * sign;
-			if (percPath > 1f)
+			if (percPath >= 1f)
 			{
 				if (loop)
 				{
@@ -534,9 +534,9 @@ public class BSplineInterpolator
 		return new SplinePoint(currentPosition, splinePoint.up, percPath);
 	}
 
-	public SplinePoint Interpolate(Vector3 currentPosition, ref float percPath, ref bool endLoop, ref Quaternion rotation, ref Vector3 direction, float maxSpeed = 1f, float smoothnessFactor = 100f)
+	public SplinePoint Interpolate(Vector3 currentPosition, ref float percPath, ref bool endLoop, ref Quaternion rotation, ref Vector3 direction, float maxSpeed = 1f, float smoothnessFactor = 100f, bool loop = true)
 	{
-		SplinePoint splinePoint = this.Interpolate(currentPosition, ref percPath, ref endLoop, maxSpeed, smoothnessFactor, 1f, true);
+		SplinePoint splinePoint = this.Interpolate(currentPosition, ref percPath, ref endLoop, maxSpeed, smoothnessFactor, 1f, loop);
 		this.ComputeRotation(currentPosition, splinePoint, ref rotation, ref direction);
 		return splinePoint;
 	}

@@ -32,10 +32,9 @@ public class BSplineNode : MonoBehaviour
         transform.localScale=srcNode.transform.localScale;
         for (int i=0;i<srcNode.ctrlNode.Length;i++){
             if (srcNode.ctrlNode[i]!=null){
-                Vector3 srcPos=srcNode.ctrlNode[i].transform.position;
-                ctrlNode[i].transform.position=srcPos;
-                lastCtrNodePosition[i]=srcPos;
-                ctrlNode[i].transform.rotation=srcNode.ctrlNode[i].transform.rotation;
+                ctrlNode[i].transform.localPosition=srcNode.ctrlNode[i].transform.localPosition;
+                lastCtrNodePosition[i]=ctrlNode[i].transform.position;
+                ctrlNode[i].transform.localRotation=srcNode.ctrlNode[i].transform.localRotation;
             }
 
 

@@ -280,8 +280,8 @@ public abstract class BVSlider : BInputController
             temp3DPos.z = zDepth;
 			
 							
-            // Each move sets the value directly, which overrides any running tween on the same
-            // frame.
+            // Each move stops any running tween and sets the value directly.
+            HOTween.Kill(this);
             currentValue = GetValueByPosition(ref temp3DPos);
 
         }

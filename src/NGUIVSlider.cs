@@ -89,16 +89,17 @@ public class NGUIVSlider : BVSlider {
 
     protected void GetSlideLimits(out float min, out float max)
     {
+        Vector3 barPosition = slide.transform.parent.InverseTransformPoint(bar.transform.position);
         if (vertical)
         {
 
-            float y = bar.transform.position.y;            
+            float y = barPosition.y;            
             min = y - barDimension / 2.0f;
             max = y + barDimension / 2.0f;
         }
         else
         {
-            float x = bar.transform.position.x;            
+            float x = barPosition.x;            
             min = x - barDimension / 2.0f;
             max = x + barDimension / 2.0f;
         }

@@ -51,8 +51,12 @@ public class SetVisibilityByFollowPosition : MonoBehaviour
 			VisibilityRange visibilityRange = visibilityRanges[i];
 			float num = visibilityRange.startPosition - visibilityRange.rearExtension;
 			float num2 = visibilityRange.startPosition + visibilityRange.frontExtension;
-			// Both ends are inclusive, on open and closed paths alike. With start 0.5, rear 0.1 and
-			// front 0.2, it is visible for positions from 0.4 to 0.7.
+			// Both ends are inclusive. With start 0.5, rear 0.1 and front 0.2, it is visible for
+			// positions from 0.4 to 0.7; on a closed path the range wraps past 0 and 1, as drawn.
+			if (pathFollower.path.closed)
+			{
+				pos = num + BSplineInterpolator.SafeValue(pos - num, false, true);
+			}
 			if (pos >= num && pos <= num2)
 			{
 				return true;

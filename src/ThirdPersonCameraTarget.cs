@@ -100,7 +100,7 @@ public class ThirdPersonCameraTarget : MonoBehaviour
 		Vector3 point = this.GetTargetPosition() + b + b2;
 		// Rotates about the up axis by angle degrees. The default of 60 places the camera 60° off
 		// directly behind.
-		Vector3 result = this.RotateAroundPoint(point, this.GetTargetPosition(), Quaternion.Euler(this.GetTargetUp() * this.angle));
+		Vector3 result = this.RotateAroundPoint(point, this.GetTargetPosition(), Quaternion.AngleAxis(this.angle, this.GetTargetUp()));
 		return result;
 	}
 

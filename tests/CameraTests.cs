@@ -57,6 +57,15 @@ public class CameraTests : Scene
         rig.staticCamera = true;
         Frames(1);
         Near(Pose(new Vector3(0, 3, 10)), rig.transform.position);
+
+        // Turned about the target's own up, here tilted back 30 degrees.
+        rig.zoom = 6;
+        rig.height = 3;
+        rig.angle = 30;
+        target.position = new Vector3(0, 1, 0);
+        target.rotation = Quaternion.Euler(-30, 0, 0);
+        Frames(1);
+        Near(new Vector3(-3, 1, -6), rig.transform.position);
     }
 
     [Fact]

@@ -50,6 +50,29 @@ public class FollowTests : Scene
     }
 
     [Fact]
+    public void SlowFollowerFacesAlongThePathFromTheStartInPreviewAndKeepsItsHeightWithGravity()
+    {
+        var root = Root();
+        var follow = Follower(root, out _, 0.4f);
+        follow.useGravity = true;
+        follow.upOffset = 0.3f;
+        root.transform.position = new Vector3(10, 0, 0);
+        root.transform.rotation = Quaternion.Euler(0, 36.87f, 0);
+        root.SetActive(true);
+        var along = new Vector3(0.6f, 0, 0.8f);
+
+        Frames(1);
+        Near(along, follow.transform.forward);
+        Frames(24);
+        Assert.Equal(0f, follow.transform.position.y, 4);
+
+        follow.currentPos = 0.5f;
+        follow.UpdateEditor();
+        follow.UpdateEditor();
+        Near(along, follow.transform.forward);
+    }
+
+    [Fact]
     public void FollowerWrapsNearTheEndToStartValueOnEnd()
     {
         var root = Root();
@@ -239,5 +262,11 @@ public class FollowTests : Scene
         follow.currentPos = 0.75f;
         Frames(1);
         Assert.False(visibility.gameObject.activeSelf);
+
+        // A range across the start of a closed path wraps, as it is drawn.
+        visibility.visibilityRanges.Add(new VisibilityRange { startPosition = 0, rearExtension = 0.05f });
+        follow.currentPos = 0.97f;
+        Frames(1);
+        Assert.True(visibility.gameObject.activeSelf);
     }
 }

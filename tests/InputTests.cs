@@ -181,10 +181,17 @@ public class InputTests : Scene
         Frames(1);
         Assert.Equal(-0.5f, stick.AxisX, 3);
 
-        Input.SetTouches(new Touch { fingerId = 1, phase = TouchPhase.Ended });
+        Input.SetTouches(new Touch { fingerId = 1, phase = TouchPhase.Canceled });
         Frames(1);
         Near(new Vector3(-3, 0, 0), rest.transform.position);
         Assert.True(rest.activeSelf);
+        Assert.Equal(0f, stick.AxisX);
+
+        Input.SetTouches(new Touch { fingerId = 3, position = Px(-3, 0), phase = TouchPhase.Began });
+        Frames(1);
+        Input.SetTouches(new Touch { fingerId = 3, position = Px(-2.75f, 0), phase = TouchPhase.Moved });
+        Frames(1);
+        Assert.Equal(0.5f, stick.AxisX, 3);
     }
 
     static NGUIVSlider Slider(GameObject root, Camera camera, bool vertical)
@@ -205,26 +212,33 @@ public class InputTests : Scene
     }
 
     [Fact]
-    public void VerticalSliderFollowsTheDragAndReturnsToZero()
+    public void VerticalSliderAwayFromTheOriginFollowsTheDragAndReturnsToZero()
     {
         var root = WithInput(out Camera camera);
         var slider = Slider(root, camera, true);
+        slider.transform.position = new Vector3(3, 1, 0);
         root.SetActive(true);
         Frames(1);
         Assert.Equal(4f, slider.barDimension);
         Assert.Equal(-2 + 0.25f + 3.5f / 6, slider.slide.transform.localPosition.y, 4);
 
-        Press(Px(0, -1.2f));
+        Press(Px(3, -0.2f));
         Frames(15);
         Assert.Equal(2f, slider.currentValue, 3);
 
-        MoveTo(Px(1, 1));
+        MoveTo(Px(4, 2));
         Assert.Equal(35f, slider.currentValue, 3);
         Assert.Equal(-2 + 0.25f + 0.75f * 3.5f, slider.slide.transform.localPosition.y, 4);
 
         Release();
         Frames(15);
         Assert.Equal(0f, slider.currentValue);
+
+        // A drag on the frame after the press stops the tween to the pressed value.
+        Press(Px(3, -0.2f));
+        MoveTo(Px(3, 2));
+        Frames(15);
+        Assert.Equal(35f, slider.currentValue, 3);
     }
 
     [Fact]
@@ -273,12 +287,15 @@ public class InputTests : Scene
     {
         var root = Root();
         var hud = Make("Gauge", root.transform).AddComponent<UISprite>().gameObject.AddComponent<NGUIHUD>();
-        hud.instanceName = "speed";
+        var later = Make("Gauge", root.transform).AddComponent<UISprite>().gameObject.AddComponent<NGUIHUD>();
+        hud.instanceName = later.instanceName = "speed";
         root.SetActive(true);
 
-        Assert.Same(hud, BInputController.GetController("speed"));
+        Assert.Same(later, BInputController.GetController("speed"));
         Assert.Null(BInputController.GetController("rpm"));
         Object.DestroyImmediate(hud.gameObject);
+        Assert.Same(later, BInputController.GetController("speed"));
+        Object.DestroyImmediate(later.gameObject);
         Assert.Null(BInputController.GetController("speed"));
     }
 

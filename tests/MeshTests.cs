@@ -18,6 +18,30 @@ public class MeshTests : Scene
 
     static Mesh MeshOf(Component render) => render.GetComponent<MeshFilter>().sharedMesh;
 
+    // A triangle's normal as its winding gives it.
+    static Vector3 Normal(Mesh m, int t)
+    {
+        Vector3 a = m.vertices[m.triangles[3 * t]];
+        return Vector3.Cross(m.vertices[m.triangles[3 * t + 1]] - a, m.vertices[m.triangles[3 * t + 2]] - a);
+    }
+
+    static void FacesUp(Mesh strip)
+    {
+        for (int t = 0; t < strip.triangles.Length / 3; t++) Assert.True(Normal(strip, t).y > 0, $"strip triangle {t}");
+    }
+
+    // Away from the middle of the two rings of its segment, eight triangles a segment.
+    static void FacesOut(Mesh tube)
+    {
+        for (int t = 0; t < tube.triangles.Length / 3; t++)
+        {
+            Vector3 centre = Vector3.zero, middle = Vector3.zero;
+            for (int k = 0; k < 8; k++) centre += tube.vertices[4 * (t / 8) + k] / 8;
+            for (int k = 0; k < 3; k++) middle += tube.vertices[tube.triangles[3 * t + k]] / 3;
+            Assert.True(Vector3.Dot(Normal(tube, t), middle - centre) > 0, $"tube triangle {t}");
+        }
+    }
+
     [Fact]
     public void StripIsBuiltAcrossThePathAndRebuiltOnRequest()
     {
@@ -66,17 +90,46 @@ public class MeshTests : Scene
     }
 
     [Fact]
+    public void OpenPathSamplesRunForwardToItsEndWithTheFirstObjectTurnedAlongIt()
+    {
+        var root = Root();
+        var spline = Spline(root, BSplineType.bezier, new Vector3(0, 0, -5), new Vector3(6, 0, -5), new Vector3(12.5f, 0, -5));
+        var scatter = Renderer<BPathRenderMeshInstance>(spline);
+        scatter.prefabs = new[] { Make("Post") };
+        var strip = Renderer<BPathRender>(spline);
+        var tube = Renderer<BPathRenderQuadTube>(spline);
+        foreach (var render in new BPathRenderBase[] { scatter, strip, tube }) render.pointDistance = 3;
+        root.SetActive(true);
+        foreach (var node in spline.nodes) node.transform.rotation = Quaternion.Euler(0, 90, 0);
+        spline.GeneratePath();
+
+        float[] xs = { 0, 3, 6, 9, 12, 12.5f };
+        Assert.Equal(xs.Length, scatter.objectsList.Count);
+        for (int i = 0; i < xs.Length; i++)
+        {
+            Near(new Vector3(xs[i], 0, -5), scatter.objectsList[i].transform.position, 0.01f);
+            Near(new Vector3(1, 0, 0), scatter.objectsList[i].transform.forward);
+        }
+        FacesUp(MeshOf(strip));
+        FacesOut(MeshOf(tube));
+    }
+
+    [Fact]
     public void ClosedStripAndTubeJoinTheirLastSegmentToTheFirst()
     {
         var root = Root();
-        var spline = Spline(root, BSplineType.catMullRom, Z(0), new Vector3(10, 0, 0), new Vector3(5, 0, 8));
-        var strip = Renderer<BPathRender>(spline);
+        var spline = Spline(root, BSplineType.catMullRom, new Vector3(20, 0, 0), new Vector3(30, 0, 0), new Vector3(30, 0, 10), new Vector3(20, 0, 10));
+        // The strip sits on the path's own object and takes its spline from there.
+        spline.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+        var strip = spline.gameObject.AddComponent<BPathRender>();
         var tube = Renderer<BPathRenderQuadTube>(spline);
+        strip.pointDistance = tube.pointDistance = 1.25f;
         root.SetActive(true);
+        Assert.NotNull(MeshOf(strip));
 
         spline.closed = true;
 
-        int samples = spline.GetPointsPath(1, 1000).Length;
+        int samples = spline.GetPointsPath(1.25f, 1000).Length;
         Mesh s = MeshOf(strip), t = MeshOf(tube);
         Assert.Equal(2 * samples + 2, s.vertexCount);
         Assert.Equal(2 * samples * 3, s.triangles.Length);
@@ -85,6 +138,8 @@ public class MeshTests : Scene
         for (int k = 0; k < 4; k++) Near(t.vertices[k], t.vertices[4 * samples + k]);
         Assert.Equal(4 * samples + 3, t.triangles.Max());
         Assert.Equal(2 * samples + 1, s.triangles.Max());
+        FacesUp(s);
+        FacesOut(t);
     }
 
     [Fact]
@@ -120,12 +175,15 @@ public class MeshTests : Scene
         projector.path = spline;
         projector.sphereDistance = 2;
         projector.upDistanceFromPath = 1.5f;
+        projector.lightProbeGroup = Make("Group", root.transform, new Vector3(0, 0, 3)).AddComponent<LightProbeGroup>();
         root.SetActive(true);
 
         projector.GetPoints();
 
         Assert.True(projector.lightPositions.Count >= 5);
         Near(spline.interpolator.Interpolate(0.001f).position + new Vector3(0, 1.5f, 0), projector.lightPositions[0], 0.01f);
+        Assert.Equal(projector.lightPositions.Count, projector.lightProbeGroup.probePositions.Length);
+        Near(projector.lightPositions[4] - Z(3), projector.lightProbeGroup.probePositions[4]);
         for (int i = 1; i < 5; i++)
             Assert.Equal(2f, Vector3.Distance(projector.lightPositions[i - 1], projector.lightPositions[i]), 2);
     }

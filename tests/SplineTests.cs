@@ -84,6 +84,11 @@ public class SplineTests : Scene
         Assert.True(spline.GetNodeInterval(0.75f, out BSplineNode[] interval));
         Assert.Equal(new[] { "Node 003", "Node 004" }, interval.Select(n => n.name));
         Assert.Equal(0.5f, curve.points[2].pos, 4);
+
+        spline.closed = true;
+        Near((p[4] + 4 * p[0] + p[1]) / 6, curve.Interpolate(0f).position);
+        Near(curve.Interpolate(0f).position, curve.Interpolate(1f).position);
+        Near((p[0] + 4 * p[1] + p[2]) / 6, curve.Interpolate(0.2f).position);
     }
 
     [Fact]
@@ -99,8 +104,11 @@ public class SplineTests : Scene
 
         spline.SetLastPoint(new Vector3(0, 0, 8), Vector3.up);
         Near(Z(6), spline.interpolator.Interpolate(0.75f).position);
+        Assert.True(spline.GetSplinePointInterval(1f, out SplinePoint[] last));
+        Near(Z(8), last[1].position);
 
         spline.type = BSplineType.catMullRom;
+        Near(Z(1.75f), spline.interpolator.Interpolate(0.25f).position);
         spline.AddPoint(new SplinePoint(new Vector3(5, 0, 8), Vector3.up));
         Near(Z(8), spline.interpolator.Interpolate(2f / 3).position);
     }
@@ -124,6 +132,12 @@ public class SplineTests : Scene
         spline.AddNodeAtPosition(inserted, 1);
         Assert.Same(inserted, spline.nodes[1]);
         Near(new Vector3(-5, 0, 5), spline.interpolator.Interpolate(0.25f).position);
+
+        var empty = Make("Empty", null, new Vector3(10, 0, 0)).AddComponent<BSpline>();
+        empty.transform.rotation = Quaternion.Euler(0, 90, 0);
+        empty.AddNodeAtLastPosition();
+        Near(new Vector3(11, 0, 0), empty.nodes[0].transform.position);
+        Near(new Vector3(1, 0, 0), empty.nodes[0].transform.forward);
     }
 
     [Fact]
@@ -140,6 +154,12 @@ public class SplineTests : Scene
         Near(onPath, spline.nodes[1].transform.position);
         Near(new Vector3(4, 0, 10), spline.nodes[2].transform.position);
         Near(onPath, spline.interpolator.Interpolate(1f / 3).position);
+
+        spline.AddNodeAtLastPosition();
+        Vector3 end = spline.nodes[4].transform.position;
+        spline.AddNodeAtPosition(0.9f);
+        Assert.Equal(new[] { "Node 001", "Node 002", "Node 003", "Node 004", "Node 005", "Node 006" }, spline.nodes.Select(n => n.name));
+        Near(end, spline.nodes[5].transform.position);
     }
 
     [Fact]
@@ -162,18 +182,19 @@ public class SplineTests : Scene
     {
         var root = Root();
         var source = Spline(root, BSplineType.bezier, Z(0), new Vector3(3, 0, 5), Z(10));
-        var copy = Make("Copy", root.transform).AddComponent<BSpline>();
+        var copy = Make("Copy", root.transform, Z(50)).AddComponent<BSpline>();
         root.SetActive(true);
         source.nodes[1].ctrlNode[1].transform.position = new Vector3(6, 0, 6);
         source.nodes[1].ctrlNode[0].transform.position = new Vector3(0, 0, 4);
-        source.GeneratePath();
+        source.closed = true;
 
         copy.Clone(source);
 
         Assert.Equal(BSplineType.bezier, copy.type);
+        Assert.True(copy.closed);
         Assert.Equal(source.nodes.Select(n => n.name), copy.nodes.Select(n => n.name));
         for (float t = 0; t <= 1; t += 0.125f)
-            Near(source.interpolator.Interpolate(t).position, copy.interpolator.Interpolate(t).position);
+            Near(source.interpolator.Interpolate(t).position + Z(50), copy.interpolator.Interpolate(t).position);
 
         copy.ResetAll();
         Assert.Null(copy.nodes);
@@ -265,6 +286,13 @@ public class SplineTests : Scene
         Assert.Equal(8, calls);
         Assert.Equal(1f, perc);
         Near(Z(30), p.position, 0.05f);
+
+        // Steps of 1/64 add up to exactly 1, and a call that starts at 1 is at the end too.
+        perc = 0;
+        curve.Interpolate(Z(0), ref perc, ref end, 100f, 64f, 1f, false);
+        Assert.True(end);
+        curve.Interpolate(Z(30), ref perc, ref end, 1f, 64f, 1f, false);
+        Assert.True(end);
     }
 
     [Fact]

@@ -69,5 +69,8 @@ namespace UnityEngine
         public float pitch = 1;
     }
 
-    public class LightProbeGroup : Component { }
+    public class LightProbeGroup : Component
+    {
+        public Vector3[] probePositions;
+    }
 }
