@@ -137,9 +137,9 @@ public class BSpline : MonoBehaviour
             nodes=GetBSplineInstances();
             for (int i=0;i<nodes.Length;i++){
                 nodes[i].num=i;
-                // Spreads nodes evenly from 0 to 1, e.g. 5 nodes give 0, 0.25, 0.5, 0.75, 1. With
-                // a single node this divides by zero.
-                float perc=(float)i/(float)(nodes.Length-1);
+                // Spreads nodes evenly from 0 to 1, e.g. 5 nodes give 0, 0.25, 0.5, 0.75, 1; a
+                // single node sits at 0.
+                float perc=nodes.Length>1?(float)i/(float)(nodes.Length-1):0f;
                 nodes[i].pathPerc=perc;
                 nodes[i].Setup();
             }
@@ -348,8 +348,8 @@ public class BSpline : MonoBehaviour
         DestroyImmediate(node.gameObject);
 
         //Refresh names and order
-        for (int i=0;i<nodes.Length;i++){
-            BSplineNode nodeRef=nodes[i];
+        for (int i=0;i<nodesList.Count;i++){
+            BSplineNode nodeRef=nodesList[i];
             nodeRef.num=i;
             nodeRef.name="Node "+ (nodeRef.num+1).ToString("000");
         }

@@ -491,9 +491,9 @@ public class BSplineInterpolator
 		percPath = Mathf.Clamp01(percPath);
 		SplinePoint splinePoint = this.Interpolate(percPath, true, true);
 		float num = (splinePoint.position - currentPosition).magnitude;
-		// The percPath < 1 check stops forward stepping at the end of the curve. A negative sign,
-		// moving backward, is stopped only by its own clamps.
-		while (num <= speed && percPath < 1f)
+		// The percPath < 1 check stops forward stepping at the end of the curve; without looping,
+		// backward stepping stops at its start.
+		while (num <= speed && percPath < 1f && (loop || sign > 0f || percPath > 0f))
 		{
 			currentPosition = splinePoint.position;
 			speed -= num;

@@ -175,6 +175,10 @@ public class SplineTests : Scene
         Near(Z(10), spline.nodes[1].transform.position);
         Assert.Equal(3, spline.GetComponentsInChildren<BSplineNode>().Length);
         Near(Z(10), spline.interpolator.Interpolate(0.5f).position);
+
+        // Without an update the rest are still renumbered in their new order.
+        spline.RemoveNode(spline.nodes[0], false);
+        Assert.Equal(new[] { "Node 001", "Node 002" }, spline.nodesList.Select(n => n.name));
     }
 
     [Fact]
@@ -293,6 +297,12 @@ public class SplineTests : Scene
         Assert.True(end);
         curve.Interpolate(Z(30), ref perc, ref end, 1f, 64f, 1f, false);
         Assert.True(end);
+
+        // Stepping back with looping off stops at the start.
+        perc = 0.5f;
+        Assert.True(System.Threading.Tasks.Task.Run(() => p = curve.Interpolate(Z(15), ref perc, ref end, 100f, 64f, -1f, false)).Wait(5000));
+        Assert.Equal(0f, perc);
+        Near(Z(0), p.position);
     }
 
     [Fact]
