@@ -152,12 +152,12 @@ public class BPathRender : BPathRenderBase {
 			
 			
 			
-			 Mesh extrudedMesh = new Mesh();
+			 Mesh extrudedMesh = mesh != null ? mesh : new Mesh();
 			extrudedMesh.Clear();
 			extrudedMesh.vertices = newVertices;
 			extrudedMesh.uv = uvs; 
 			extrudedMesh.triangles = triangles;
-			// The mesh is replaced rather than reused, so each regeneration allocates a new Mesh.
+			// The filter's mesh is reused, so a regeneration allocates no new Mesh.
 			extrudedMesh.Optimize();
 			extrudedMesh.RecalculateBounds();
 			extrudedMesh.RecalculateNormals();

@@ -64,7 +64,7 @@ public class BPathRenderQuadTube : BPathRenderBase {
 	   
 			
 			
-			renderer.sharedMaterial.SetTextureScale ("_MainTex", new Vector2 (1f, pointLen));
+			if (renderer.sharedMaterial != null) renderer.sharedMaterial.SetTextureScale ("_MainTex", new Vector2 (1f, pointLen));
 
 	 
 			Mesh mesh = meshFilter.sharedMesh;
@@ -215,7 +215,8 @@ public class BPathRenderQuadTube : BPathRenderBase {
 			}
 			
 			
-			Mesh extrudedMesh = new Mesh();
+			Mesh extrudedMesh = mesh != null ? mesh : new Mesh();
+			extrudedMesh.Clear();
 			extrudedMesh.vertices = newVertices;
 			extrudedMesh.uv = uvs; 
 			extrudedMesh.triangles = triangles;

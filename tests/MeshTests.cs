@@ -76,6 +76,9 @@ public class MeshTests : Scene
         tube.width = 2;
         tube.height = 1;
         tube.generationPathOffset = new Vector3(1, 2, 0);
+        // One on an object with no renderer gets a bare one and still builds.
+        var bare = Make("Bare", spline.transform).AddComponent<BPathRenderQuadTube>();
+        bare.spline = spline;
         root.SetActive(true);
 
         Mesh mesh = MeshOf(tube);
@@ -87,6 +90,7 @@ public class MeshTests : Scene
         Near(new Vector3(0, 1.5f, 0), mesh.vertices[2]);
         Near(new Vector3(2, 1.5f, 1), mesh.vertices[7]);
         Assert.Equal(mesh.vertexCount - 1, mesh.triangles.Max());
+        Assert.Equal(mesh.vertexCount, MeshOf(bare).vertexCount);
     }
 
     [Fact]
