@@ -133,10 +133,9 @@ public class BPathFollow : MonoBehaviour, VelocityInfo {
 		pathPosition = this.transform.position;
 		direction = this.transform.forward;
 		
-		// The ray arrays are only built when groundRayPoints has entries; Update and OnDrawGizmos
-		// index them whenever groundRayCast is on, so an empty array with groundRayCast set
-		// throws.
-		if (groundRayPoints != null && groundRayPoints.Length > 0) {
+		// The ray arrays are built even for an empty groundRayPoints, since Update and OnDrawGizmos
+		// read them whenever groundRayCast is on.
+		if (groundRayPoints != null) {
 			groundRayHitPoint = new RaycastHit[groundRayPoints.Length];
 			groundRays = new Ray[groundRayPoints.Length];
 			collisionGroundCheck = new bool[groundRayPoints.Length];

@@ -28,8 +28,8 @@ public abstract class BTrigger : MonoBehaviour
         }else if (t==typeof(BoxCollider)){
 
             BoxCollider colBox=(BoxCollider) col;
-            position+=colBox.center;
-            Gizmos.DrawWireCube( position,colBox.size);
+            position=transform.TransformPoint(colBox.center);
+            Gizmos.DrawWireCube( position,Vector3.Scale(colBox.size,transform.lossyScale));
         }
         DrawIcon(position);
     }
