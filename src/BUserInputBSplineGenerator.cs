@@ -144,10 +144,9 @@ public class BUserInputBSplineGenerator : MonoBehaviour
 				spline.AddPoint(new SplinePoint(vector3, vector2), true);
 				lastPoint = vector3;
 			}
+			// Cleared only on a hit, so after a miss the next hit still adds a point.
+			firstTouch = false;
 		}
-		// This is cleared even when the ray misses, so after a miss the next hit is measured
-		// against the last kept point.
-		firstTouch = false;
 	}
 
 	private void Start()
