@@ -106,12 +106,12 @@ public class BSplineInterpolator
 	{
 		if (this.type == BSplineInterpolator.BSplineType.bezier || this.type == BSplineInterpolator.BSplineType.linear)
 		{
-			SplinePoint[] array = new SplinePoint[path.Length];
+			SplinePoint[] copy = new SplinePoint[path.Length];
 			for (int i = 0; i < path.Length; i++)
 			{
-				array[i] = path[i].Clone();
+				copy[i] = path[i].Clone();
 			}
-			return array;
+			return copy;
 		}
 		if (this.type == BSplineInterpolator.BSplineType.catMullRom || this.type == BSplineInterpolator.BSplineType.bSpline && this.closed)
 		{
@@ -119,34 +119,34 @@ public class BSplineInterpolator
 			// end. This needs at least two points and the last point to equal the first.
 			if (this.closed)
 			{
-				SplinePoint[] array2 = new SplinePoint[path.Length + 2];
-				array2[0] = path[path.Length - 2].Clone();
+				SplinePoint[] closedPath = new SplinePoint[path.Length + 2];
+				closedPath[0] = path[path.Length - 2].Clone();
 				for (int j = 0; j < path.Length; j++)
 				{
-					array2[j + 1] = path[j].Clone();
+					closedPath[j + 1] = path[j].Clone();
 				}
-				array2[path.Length + 1] = path[1].Clone();
-				return array2;
+				closedPath[path.Length + 1] = path[1].Clone();
+				return closedPath;
 			}
 			// An open curve repeats its end points as phantom neighbours, so the curve passes
 			// through every real point.
-			SplinePoint[] array3 = new SplinePoint[path.Length + 2];
-			array3[0] = path[0].Clone();
+			SplinePoint[] openPath = new SplinePoint[path.Length + 2];
+			openPath[0] = path[0].Clone();
 			for (int k = 0; k < path.Length; k++)
 			{
-				array3[k + 1] = path[k].Clone();
+				openPath[k + 1] = path[k].Clone();
 			}
-			array3[path.Length + 1] = path[path.Length - 1].Clone();
-			return array3;
+			openPath[path.Length + 1] = path[path.Length - 1].Clone();
+			return openPath;
 		}
 		else
 		{
-			SplinePoint[] array4 = new SplinePoint[path.Length];
+			SplinePoint[] copy = new SplinePoint[path.Length];
 			for (int l = 0; l < path.Length; l++)
 			{
-				array4[l] = path[l].Clone();
+				copy[l] = path[l].Clone();
 			}
-			return array4;
+			return copy;
 		}
 	}
 
@@ -161,26 +161,26 @@ public class BSplineInterpolator
 			this.numSections = this.pts.Length - 1;
 			// A Bezier path uses groups of 3n+1 points. With 7 points there are 2 curves and num
 			// is 0.5.
-			this.num = 1f / ((float)(this.pts.Length - 1) / 3f);
+			this.num = 1f / ((this.pts.Length - 1) / 3f);
 			this.sizes = new float[this.pts.Length - 1];
 			for (int i = 0; i < this.pts.Length - 1; i++)
 			{
-				float num = (this.pts[i + 1].position - this.pts[i].position).magnitude;
-				this.sizes[i] = num;
-				this.magnitude += num;
+				float size = (this.pts[i + 1].position - this.pts[i].position).magnitude;
+				this.sizes[i] = size;
+				this.magnitude += size;
 				this.pts[i].pos = this.GetPathPercFromSplinePoint(i);
 			}
 		}
 		else if (this.type == BSplineInterpolator.BSplineType.linear)
 		{
 			this.numSections = this.pts.Length - 1;
-			this.num = 1f / (float)this.numSections;
+			this.num = 1f / this.numSections;
 			this.sizes = new float[this.pts.Length - 1];
 			for (int j = 0; j < this.pts.Length - 1; j++)
 			{
-				float num2 = (this.pts[j + 1].position - this.pts[j].position).magnitude;
-				this.sizes[j] = num2;
-				this.magnitude += num2;
+				float size = (this.pts[j + 1].position - this.pts[j].position).magnitude;
+				this.sizes[j] = size;
+				this.magnitude += size;
 				this.pts[j].pos = this.GetPathPercFromSplinePoint(j);
 			}
 		}
@@ -189,13 +189,13 @@ public class BSplineInterpolator
 			// The two padding points are not sections. Five real points give 7 wrapped points and
 			// 4 sections; a B-spline of n points has n - 3 sections.
 			this.numSections = this.pts.Length - 3;
-			this.num = 1f / (float) this.numSections;
+			this.num = 1f / this.numSections;
 			this.sizes = new float[this.pts.Length - 1];
 			for (int k = 0; k < this.pts.Length - 1; k++)
 			{
-				float num3 = (this.pts[k + 1].position - this.pts[k].position).magnitude;
-				this.sizes[k] = num3;
-				this.magnitude += num3;
+				float size = (this.pts[k + 1].position - this.pts[k].position).magnitude;
+				this.sizes[k] = size;
+				this.magnitude += size;
 				// k-1 offsets for the front padding point, so the first real point gets 0 and the
 				// padding point gets a negative value.
 				this.pts[k].pos = this.GetPathPercFromSplinePoint(k - 1);
@@ -206,10 +206,10 @@ public class BSplineInterpolator
 	private bool GetSplinePointIntervalLinear(float t, out SplinePoint[] splinePoints)
 	{
 		splinePoints = new SplinePoint[2];
-		float num = Mathf.Min(t, maxPerc) / this.num;
-		int num2 = Mathf.FloorToInt(num);
-		splinePoints[0] = this.pts[num2];
-		splinePoints[1] = this.pts[num2 + 1];
+		float section = Mathf.Min(t, maxPerc) / this.num;
+		int index = Mathf.FloorToInt(section);
+		splinePoints[0] = this.pts[index];
+		splinePoints[1] = this.pts[index + 1];
 		return true;
 	}
 
@@ -219,29 +219,29 @@ public class BSplineInterpolator
 		{
 			t = maxPerc;
 		}
-		float num = t / this.num;
-		int num2 = Mathf.FloorToInt(num);
-		t = num - Mathf.Floor(num);
-		Vector3 start = this.pts[num2].position;
-		Vector3 end = this.pts[num2 + 1].position;
-		Vector3 up = Vector3.Slerp(this.pts[num2].up, this.pts[num2 + 1].up, t);
+		float section = t / this.num;
+		int index = Mathf.FloorToInt(section);
+		t = section - Mathf.Floor(section);
+		Vector3 start = this.pts[index].position;
+		Vector3 end = this.pts[index + 1].position;
+		Vector3 up = Vector3.Slerp(this.pts[index].up, this.pts[index + 1].up, t);
 		Vector3 pos = Vector3.Lerp(start, end, t);
 		return new SplinePoint(pos, up);
 	}
 
 	private float GetPathPercFromLinear(int pointNum)
 	{
-		return (float)pointNum * num;
+		return pointNum * num;
 	}
 
 	private float GetPathPercFromCatmullRom(int pointNum)
 	{
-		return (float)pointNum * num;
+		return pointNum * num;
 	}
 
 	private float GetPathPercFromSplinePointBezier(int pointNum)
 	{
-		return (float)pointNum * num / 3f;
+		return pointNum * num / 3f;
 	}
 
 	private bool GetSplinePointIntervalBezier(float t, out SplinePoint[] splinePoints)
@@ -252,10 +252,10 @@ public class BSplineInterpolator
 			t = 0.999f;
 		}
 		splinePoints = new SplinePoint[2];
-		float num = t / this.num;
-		int num2 = Mathf.FloorToInt(num) * 3;
-		splinePoints[0] = this.pts[num2];
-		splinePoints[1] = this.pts[num2 + 3];
+		float section = t / this.num;
+		int index = Mathf.FloorToInt(section) * 3;
+		splinePoints[0] = this.pts[index];
+		splinePoints[1] = this.pts[index + 3];
 		return true;
 	}
 
@@ -266,29 +266,29 @@ public class BSplineInterpolator
 			t = 0.999f;
 		}
 
-		float num = t / this.num;
-		int index = Mathf.FloorToInt(num) * 3;
-		t = num - Mathf.Floor(num);
+		float section = t / this.num;
+		int index = Mathf.FloorToInt(section) * 3;
+		t = section - Mathf.Floor(section);
 		Vector3 start = this.pts[index].position;
 		Vector3 tangaentFunctionsStart = this.pts[index + 1].position;
 		Vector3 tangaentFunctionsEnd = this.pts[index + 2].position;
 		Vector3 end = this.pts[index + 3].position;
-		float num2 = 1f - t;
-		float num3 = num2 * num2;
-		float num4 = num3 * num2;
-		float num5 = t * t;
-		float num6 = num5 * t;
+		float u = 1f - t;
+		float u2 = u * u;
+		float u3 = u2 * u;
+		float t2 = t * t;
+		float t3 = t2 * t;
 		Vector3 up = Vector3.Slerp(this.pts[index].up, this.pts[index + 3].up, t);
-		Vector3 pos = num4 * start + 3f * num3 * t * tangaentFunctionsStart + 3f * num2 * num5 * tangaentFunctionsEnd + num6 * end;
+		Vector3 pos = u3 * start + 3f * u2 * t * tangaentFunctionsStart + 3f * u * t2 * tangaentFunctionsEnd + t3 * end;
 		return new SplinePoint(pos, up);
 	}
 
 	private bool GetSplinePointIntervalCatMulRom(float t, out SplinePoint[] splinePoints)
 	{
 		splinePoints = new SplinePoint[2];
-		int num = Mathf.Min(Mathf.FloorToInt(t * (float) this.numSections), this.numSections - 1);
-		splinePoints[0] = this.pts[num + 1];
-		splinePoints[1] = this.pts[num + 2];
+		int section = Mathf.Min(Mathf.FloorToInt(t * this.numSections), this.numSections - 1);
+		splinePoints[0] = this.pts[section + 1];
+		splinePoints[1] = this.pts[section + 2];
 		return true;
 	}
 
@@ -296,14 +296,14 @@ public class BSplineInterpolator
 	{
 		// The section index is capped at numSections-1, so t = 1 evaluates the last section at
 		// local time 1 and does not read past the end.
-		int num = Mathf.Min(Mathf.FloorToInt(t * (float)this.numSections), this.numSections - 1);
-		float num2 = t * (float)this.numSections - (float)num;
-		Vector3 vector = this.pts[num].position;
-		Vector3 vector2 = this.pts[num + 1].position;
-		Vector3 vector3 = this.pts[num + 2].position;
-		Vector3 vector4 = this.pts[num + 3].position;
-		Vector3 up = Vector3.Lerp(this.pts[num + 1].up, this.pts[num + 2].up, num2);
-		Vector3 pos = 0.5f * ((-vector + 3f * vector2 - 3f * vector3 + vector4) * (num2 * num2 * num2) + (2f * vector - 5f * vector2 + 4f * vector3 - vector4) * (num2 * num2) + (-vector + vector3) * num2 + 2f * vector2);
+		int section = Mathf.Min(Mathf.FloorToInt(t * this.numSections), this.numSections - 1);
+		float u = t * this.numSections - section;
+		Vector3 p0 = this.pts[section].position;
+		Vector3 p1 = this.pts[section + 1].position;
+		Vector3 p2 = this.pts[section + 2].position;
+		Vector3 p3 = this.pts[section + 3].position;
+		Vector3 up = Vector3.Lerp(this.pts[section + 1].up, this.pts[section + 2].up, u);
+		Vector3 pos = 0.5f * ((-p0 + 3f * p1 - 3f * p2 + p3) * (u * u * u) + (2f * p0 - 5f * p1 + 4f * p2 - p3) * (u * u) + (-p0 + p2) * u + 2f * p1);
 		return new SplinePoint(pos, up);
 	}
 
@@ -313,11 +313,11 @@ public class BSplineInterpolator
 	/// </summary>
 	public SplinePoint InterpolateBSpline(float t)
 	{
-		int num = Mathf.Min(Mathf.FloorToInt(t * (float)this.numSections), this.numSections - 1);
-		float u = t * (float)this.numSections - (float)num;
+		int section = Mathf.Min(Mathf.FloorToInt(t * this.numSections), this.numSections - 1);
+		float u = t * this.numSections - section;
 		float v = 1f - u;
-		Vector3 pos = (v * v * v * this.pts[num].position + (3f * u * u * u - 6f * u * u + 4f) * this.pts[num + 1].position + (-3f * u * u * u + 3f * u * u + 3f * u + 1f) * this.pts[num + 2].position + u * u * u * this.pts[num + 3].position) / 6f;
-		Vector3 up = Vector3.Lerp(this.pts[num + 1].up, this.pts[num + 2].up, u);
+		Vector3 pos = (v * v * v * this.pts[section].position + (3f * u * u * u - 6f * u * u + 4f) * this.pts[section + 1].position + (-3f * u * u * u + 3f * u * u + 3f * u + 1f) * this.pts[section + 2].position + u * u * u * this.pts[section + 3].position) / 6f;
+		Vector3 up = Vector3.Lerp(this.pts[section + 1].up, this.pts[section + 2].up, u);
 		return new SplinePoint(pos, up);
 	}
 
@@ -365,21 +365,21 @@ public class BSplineInterpolator
 
 	public SplinePoint findNearestSplinePoint(Vector3 objectPosition, float sPos = 0f, float stepDistance = 2f, float smooth = 1000f)
 	{
-		float num = sPos;
-		SplinePoint sp = this.Interpolate(num, false, false);
+		float perc = sPos;
+		SplinePoint sp = this.Interpolate(perc, false, false);
 		SplinePoint result = sp;
-		float num2 = Vector3.Distance(objectPosition, result.position);
-		bool flag = false;
-		// With the values passed here, the stepping call clamps pos at 1 and sets flag, so the
+		float minDistance = Vector3.Distance(objectPosition, result.position);
+		bool end = false;
+		// With the values passed here, the stepping call clamps perc at 1 and sets end, so the
 		// loop ends there. It costs about stepDistance/arc-length * smooth steps or fewer.
-		while (num < 1f || !flag)
+		while (perc < 1f || !end)
 		{
-			SplinePoint splinePoint = this.Interpolate(sp.position, ref num, ref flag, stepDistance, smooth, 1f, false);
-			float num3 = Vector3.Distance(objectPosition, splinePoint.position);
-			if (num3 < num2)
+			SplinePoint splinePoint = this.Interpolate(sp.position, ref perc, ref end, stepDistance, smooth, 1f, false);
+			float distance = Vector3.Distance(objectPosition, splinePoint.position);
+			if (distance < minDistance)
 			{
 				result = splinePoint;
-				num2 = num3;
+				minDistance = distance;
 			}
 			sp = splinePoint;
 		}
@@ -490,13 +490,13 @@ public class BSplineInterpolator
 		}
 		percPath = Mathf.Clamp01(percPath);
 		SplinePoint splinePoint = this.Interpolate(percPath, true, true);
-		float num = (splinePoint.position - currentPosition).magnitude;
+		float distance = (splinePoint.position - currentPosition).magnitude;
 		// The percPath < 1 check stops forward stepping at the end of the curve; without looping,
 		// backward stepping stops at its start.
-		while (num <= speed && percPath < 1f && (loop || sign > 0f || percPath > 0f))
+		while (distance <= speed && percPath < 1f && (loop || sign > 0f || percPath > 0f))
 		{
 			currentPosition = splinePoint.position;
-			speed -= num;
+			speed -= distance;
 			percPath += 1f / smoothnessFactor * sign;
 			if (percPath >= 1f)
 			{
@@ -523,11 +523,11 @@ public class BSplineInterpolator
 				end = true;
 			}
 			splinePoint = this.Interpolate(percPath, true, true);
-			num = (splinePoint.position - currentPosition).magnitude;
+			distance = (splinePoint.position - currentPosition).magnitude;
 		}
 		// At most speed is moved toward the sample that is still out of reach, so the movement per
 		// call never exceeds speed.
-		if (num != 0f)
+		if (distance != 0f)
 		{
 			currentPosition = Vector3.MoveTowards(currentPosition, splinePoint.position, speed);
 		}
