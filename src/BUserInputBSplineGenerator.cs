@@ -72,8 +72,7 @@ public class BUserInputBSplineGenerator : MonoBehaviour
 	private void OnFingerDown(int fingerIndex, Vector2 fingerPos)
 	{
 		Ray ray = viewCamera.ScreenPointToRay(fingerPos);
-		bool flag = CheckRayCollision(ref ray, ref targetMask);
-		if (flag)
+		if (CheckRayCollision(ref ray, ref targetMask))
 		{
 			dragging = true;
 			firstTouch = true;
@@ -114,35 +113,34 @@ public class BUserInputBSplineGenerator : MonoBehaviour
 	private void CheckInputPosition(Vector2 fingerPos)
 	{
 		Ray ray = viewCamera.ScreenPointToRay(fingerPos);
-		Vector3 vector = Vector3.zero;
-		Vector3 vector2 = Vector3.up;
-		bool flag = CheckRayCollision(ref ray, ref worldCollisionMask, ref vector, ref vector2, float.PositiveInfinity);
-		if (flag)
+		Vector3 hitPoint = Vector3.zero;
+		Vector3 normal = Vector3.up;
+		if (CheckRayCollision(ref ray, ref worldCollisionMask, ref hitPoint, ref normal, float.PositiveInfinity))
 		{
-			Vector3 vector3 = vector + terrainDistanceOffset;
+			Vector3 point = hitPoint + terrainDistanceOffset;
 			// On the first move after a press, lastPoint is taken from this hit, so the distance
 			// is zero and a point is always added.
 			if (firstTouch)
 			{
-				lastPoint = vector3;
+				lastPoint = point;
 			}
-			float magnitude = (vector3 - lastPoint).magnitude;
-			bool flag3 = false;
+			float distance = (point - lastPoint).magnitude;
+			bool moveLastPoint = false;
 			// A hit closer than minMousePointDistance to the last kept point moves the tail point
 			// instead of adding one. With a minimum of 3, a hit 1.2 away only slides the last
 			// point, and one 3.5 away adds a new point.
-			if (!firstTouch && magnitude < minMousePointDistance)
+			if (!firstTouch && distance < minMousePointDistance)
 			{
-				flag3 = true;
+				moveLastPoint = true;
 			}
-			if (flag3)
+			if (moveLastPoint)
 			{
-				spline.SetLastPoint(vector3, vector2, true);
+				spline.SetLastPoint(point, normal, true);
 			}
 			else
 			{
-				spline.AddPoint(new SplinePoint(vector3, vector2), true);
-				lastPoint = vector3;
+				spline.AddPoint(new SplinePoint(point, normal), true);
+				lastPoint = point;
 			}
 			// Cleared only on a hit, so after a miss the next hit still adds a point.
 			firstTouch = false;

@@ -83,7 +83,7 @@ public class CollisionRay : MonoBehaviour
 	/// </summary>
 	public float GetMinCollisionDistance()
 	{
-		float num = 999999.9f;
+		float minDistance = 999999.9f;
 		for (int i = 0; i < collidingHits.Length; i++)
 		{
 			if (hits[i])
@@ -91,20 +91,20 @@ public class CollisionRay : MonoBehaviour
 				RaycastHit raycastHit = collidingHits[i];
 				// Measured from the current position, which may have moved since CheckCollisions
 				// last ran.
-				float magnitude = (raycastHit.point - base.transform.position).magnitude;
-				if (magnitude < num)
+				float distance = (raycastHit.point - base.transform.position).magnitude;
+				if (distance < minDistance)
 				{
-					num = magnitude;
+					minDistance = distance;
 				}
 			}
 		}
-		return num;
+		return minDistance;
 	}
 
 	private Ray GetRayFromInfo(float angle)
 	{
-		Vector3 lhs = Quaternion.Euler(0f, angle, 0f) * base.transform.forward;
-		return new Ray(base.transform.position, lhs.normalized);
+		Vector3 direction = Quaternion.Euler(0f, angle, 0f) * base.transform.forward;
+		return new Ray(base.transform.position, direction.normalized);
 	}
 
 	private void SetupRays()

@@ -49,15 +49,15 @@ public class SetVisibilityByFollowPosition : MonoBehaviour
 		for (int i = 0; i < visibilityRanges.Count; i++)
 		{
 			VisibilityRange visibilityRange = visibilityRanges[i];
-			float num = visibilityRange.startPosition - visibilityRange.rearExtension;
-			float num2 = visibilityRange.startPosition + visibilityRange.frontExtension;
+			float rangeStart = visibilityRange.startPosition - visibilityRange.rearExtension;
+			float rangeEnd = visibilityRange.startPosition + visibilityRange.frontExtension;
 			// Both ends are inclusive. With start 0.5, rear 0.1 and front 0.2, it is visible for
 			// positions from 0.4 to 0.7; on a closed path the range wraps past 0 and 1, as drawn.
 			if (pathFollower.path.closed)
 			{
-				pos = num + BSplineInterpolator.SafeValue(pos - num, false, true);
+				pos = rangeStart + BSplineInterpolator.SafeValue(pos - rangeStart, false, true);
 			}
-			if (pos >= num && pos <= num2)
+			if (pos >= rangeStart && pos <= rangeEnd)
 			{
 				return true;
 			}
@@ -71,15 +71,15 @@ public class SetVisibilityByFollowPosition : MonoBehaviour
 		for (int i = 0; i < visibilityRanges.Count; i++)
 		{
 			VisibilityRange visibilityRange = visibilityRanges[i];
-			SplinePoint splinePoint = splineInterpolator.Interpolate(visibilityRange.startPosition, !pathFollower.path.closed, pathFollower.path.closed);
-			SplinePoint splinePoint2 = splineInterpolator.Interpolate(visibilityRange.startPosition - visibilityRange.rearExtension, !pathFollower.path.closed, pathFollower.path.closed);
-			SplinePoint splinePoint3 = splineInterpolator.Interpolate(visibilityRange.startPosition + visibilityRange.frontExtension, !pathFollower.path.closed, pathFollower.path.closed);
+			SplinePoint startPoint = splineInterpolator.Interpolate(visibilityRange.startPosition, !pathFollower.path.closed, pathFollower.path.closed);
+			SplinePoint rearPoint = splineInterpolator.Interpolate(visibilityRange.startPosition - visibilityRange.rearExtension, !pathFollower.path.closed, pathFollower.path.closed);
+			SplinePoint frontPoint = splineInterpolator.Interpolate(visibilityRange.startPosition + visibilityRange.frontExtension, !pathFollower.path.closed, pathFollower.path.closed);
 			Gizmos.color = Color.red;
-			Gizmos.DrawCube(splinePoint.position, Vector3.one * referenceDimension);
+			Gizmos.DrawCube(startPoint.position, Vector3.one * referenceDimension);
 			Gizmos.color = Color.green;
-			Gizmos.DrawSphere(splinePoint2.position, 1f * referenceDimension);
+			Gizmos.DrawSphere(rearPoint.position, 1f * referenceDimension);
 			Gizmos.color = Color.blue;
-			Gizmos.DrawSphere(splinePoint3.position, 1f * referenceDimension);
+			Gizmos.DrawSphere(frontPoint.position, 1f * referenceDimension);
 		}
 	}
 }

@@ -48,7 +48,7 @@ public class ThirdPersonCameraTarget : MonoBehaviour
 
 	private float currentHeight = 4f;
 
-	private float currentEaseValue = 1f;
+	private float currentEaseValue = startEaseValue;
 
 	public bool lockY = true;
 
@@ -95,13 +95,12 @@ public class ThirdPersonCameraTarget : MonoBehaviour
 
 	private Vector3 GetDestPosition()
 	{
-		Vector3 b = this.GetTargetUp() * this.currentHeight;
-		Vector3 b2 = -this.GetForward() * this.currentZoom;
-		Vector3 point = this.GetTargetPosition() + b + b2;
+		Vector3 heightOffset = this.GetTargetUp() * this.currentHeight;
+		Vector3 zoomOffset = -this.GetForward() * this.currentZoom;
+		Vector3 point = this.GetTargetPosition() + heightOffset + zoomOffset;
 		// Rotates about the up axis by angle degrees. The default of 60 places the camera 60° off
 		// directly behind.
-		Vector3 result = this.RotateAroundPoint(point, this.GetTargetPosition(), Quaternion.AngleAxis(this.angle, this.GetTargetUp()));
-		return result;
+		return this.RotateAroundPoint(point, this.GetTargetPosition(), Quaternion.AngleAxis(this.angle, this.GetTargetUp()));
 	}
 
 	private void SetValue()
@@ -128,8 +127,7 @@ public class ThirdPersonCameraTarget : MonoBehaviour
 
 	private Quaternion GetDestRotation()
 	{
-		Vector3 vector = this.GetTargetPosition() - this.currentPosition;
-		return Quaternion.LookRotation(vector);
+		return Quaternion.LookRotation(this.GetTargetPosition() - this.currentPosition);
 	}
 
 	public void SetupCurrentCameraOnUpdate()
