@@ -108,7 +108,7 @@ public class BInput : MonoBehaviour
 
     void UpdateMouseControl()
     {
-        Vector2 mousePos = (Vector2)Input.mousePosition;
+        Vector2 mousePos = Input.mousePosition;
         // The first frame measures the delta from the origin, since lastMousePosition starts at
         // zero.
         Vector2 delta = mousePos - lastMousePosition;

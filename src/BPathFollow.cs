@@ -190,24 +190,24 @@ public class BPathFollow : MonoBehaviour, VelocityInfo {
 	}
 	
 	public void AddSpeed (float speedOffset, float time) {
-		TweenParms parms1 = new TweenParms ();
+		TweenParms parms = new TweenParms ();
 		// The target is computed from the current velocity, so calling again mid-tween adds the
 		// offset to the partly tweened value, not the last target.
-		parms1.Prop ("velocity", this.velocity + speedOffset);
-		parms1.Ease (EaseType.Linear);
+		parms.Prop ("velocity", this.velocity + speedOffset);
+		parms.Ease (EaseType.Linear);
 		
 		// Killing every tween on this object first keeps two velocity tweens from fighting over
 		// the same field.
 		HOTween.Kill (this);
-		HOTween.To (this, time, parms1);
+		HOTween.To (this, time, parms);
 	}
 	
 	public void SetSpeed (float speed, float time) {
-		TweenParms parms1 = new TweenParms ();
-		parms1.Prop ("velocity", speed);
-		parms1.Ease (EaseType.Linear);
+		TweenParms parms = new TweenParms ();
+		parms.Prop ("velocity", speed);
+		parms.Ease (EaseType.Linear);
 		HOTween.Kill (this);
-		HOTween.To (this, time, parms1);
+		HOTween.To (this, time, parms);
 	}
 	
 	
@@ -293,8 +293,7 @@ public class BPathFollow : MonoBehaviour, VelocityInfo {
 			// With gravity on, the height from the spline is discarded and the current Y kept, so
 			// something else is expected to drive vertical movement.
 			if (useGravity) { 
-				Vector3 aa = this.transform.position;
-				pos.y = aa.y; 
+				pos.y = this.transform.position.y;
 			}
 			
 			if (groundRayCast) {

@@ -72,14 +72,12 @@ public class BPathRender : BPathRenderBase {
 			int[] triangles = new int[trianglesSectionQuad];
 			Vector3[] newVertices = new Vector3[numVertici]; 
 			 
-			int vertIndex = 0;
 			int indicesIndex = 0;
 			int baseVertIndex = 0;
 			// UV V advances pointDistance/pointLen per point, e.g. 10 points at distance 1 step by
 			// 0.1.
 			float uvSize = 1f/ (pointLen) * pointDistance;
 			float uvFromPoint = 0f;
-			bool aKnot = true;
 	
 
 			float larghezzaMezzi = larghezza / 2;

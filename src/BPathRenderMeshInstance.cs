@@ -30,8 +30,7 @@ public class BPathRenderMeshInstance : BPathRenderBase {
 	{
 		for (int i = 0 ; i < objectsList.Count ; i ++)
 		{
-			GameObject g = objectsList[i];
-			DestroyImmediate(g);
+			DestroyImmediate(objectsList[i]);
 			
 		}
 		objectsList.Clear();
@@ -44,8 +43,7 @@ public class BPathRenderMeshInstance : BPathRenderBase {
 		DestroyOBjectInList();
 		
 		for (int i = 0 ; i < percorso.Length ; i ++) {
-				SplinePointPath sp  = percorso [i];
-			CreateRandomPrefab(sp ,i);
+			CreateRandomPrefab(percorso [i] ,i);
 				
 			
 			

@@ -72,12 +72,10 @@ public class BPathRenderQuadTube : BPathRenderBase {
 			int[] triangles = new int[trianglesSectionQuad];
 			Vector3[] newVertices = new Vector3[numVertici]; 
 			 
-			int vertIndex = 0;
 			int indicesIndex = 0;
 			int baseVertIndex = 0;
 			float uvSize = 1f/ (pointLen) * pointDistance;
 			float uvFromPoint = 0f;
-			bool aKnot = true;
 	
 		 
 			float larghezzaMezzi = width / 2;

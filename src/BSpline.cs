@@ -45,7 +45,6 @@ public class BSpline : MonoBehaviour
             BSplineNode nodeToClone=splineToClone.nodes[i];
             GameObject nodeInstance=new GameObject();
             BSplineNode nodeInstanceComp=nodeInstance.AddComponent<BSplineNode>();
-            Transform point=this.transform;
             nodeInstance.transform.parent=this.transform;
             nodeInstance.name=nodeToClone.name;
             // Added with update false so the path is built only once after all nodes exist, not
@@ -139,7 +138,7 @@ public class BSpline : MonoBehaviour
                 nodes[i].num=i;
                 // Spreads nodes evenly from 0 to 1, e.g. 5 nodes give 0, 0.25, 0.5, 0.75, 1; a
                 // single node sits at 0.
-                float perc=nodes.Length>1?(float)i/(float)(nodes.Length-1):0f;
+                float perc=nodes.Length>1?(float)i/(nodes.Length-1):0f;
                 nodes[i].pathPerc=perc;
                 nodes[i].Setup();
             }
@@ -180,8 +179,7 @@ public class BSpline : MonoBehaviour
         BSplineNode[] childrensNodes=gameObject.GetComponentsInChildren<BSplineNode>();
         foreach (var item in childrensNodes)
         {
-            GameObject go=item.gameObject;
-            DestroyImmediate(go);
+            DestroyImmediate(item.gameObject);
         }
     }
 
@@ -274,8 +272,7 @@ public class BSpline : MonoBehaviour
 
     //Not used
     private SplinePoint GetMidPoint(SplinePoint a, SplinePoint b,float perc){
-        SplinePoint ret=new SplinePoint(Vector3.Slerp(a.position,b.position,perc),Vector3.Slerp(a.up,b.up,perc));
-        return ret;
+        return new SplinePoint(Vector3.Slerp(a.position,b.position,perc),Vector3.Slerp(a.up,b.up,perc));
     }
 
 
@@ -335,11 +332,7 @@ public class BSpline : MonoBehaviour
 
     }
 
-    /// <summary>
-    /// num is read before the node is removed and destroyed.
-    /// </summary>
     public void RemoveNode(BSplineNode node, bool update = true) {
-        int num=node.num;
         nodesList.Remove(node);
         if (update) {
             GeneratePath();
@@ -409,8 +402,7 @@ public class BSpline : MonoBehaviour
 
 
     public bool GetSplinePointInterval(float position, out SplinePoint[] splinePoints){
-        bool ret = interpolator.GetSplinePointInterval(position,out splinePoints);  
-        return ret;
+        return interpolator.GetSplinePointInterval(position,out splinePoints);
     }
 
     /// <summary>
@@ -459,7 +451,7 @@ public class BSpline : MonoBehaviour
         if (splineNodesAprox!=null)
         {
             BSplineNode bSplineNode=null;
-            if ((type == BSplineInterpolator.BSplineType.bezier))
+            if (type == BSplineInterpolator.BSplineType.bezier)
             {
                 bSplineNode=splineNodesAprox[0];
             }else if(type == BSplineInterpolator.BSplineType.catMullRom){
@@ -474,8 +466,7 @@ public class BSpline : MonoBehaviour
             Debug.Log("AddNodeAtPoition "+bSplineNode.name);
             Vector3 newSplineCenter=interpolator.Interpolate(position,true,true).position;
             GameObject goNode=new GameObject();
-            BSplineNode goNodeComp=goNode.AddComponent<BSplineNode>();
-            Transform t=this.transform;
+            goNode.AddComponent<BSplineNode>();
 
             if (nodes!=null){
                 // Later nodes are renumbered and renamed one step up first so the new node's name
@@ -525,7 +516,7 @@ public class BSpline : MonoBehaviour
         // lines.
         for (int i = 1, c = Mathf.FloorToInt(this.previewPrecision* points.Length); i <= c; i++)
         {
-            float perc =(float) i / (float) c;
+            float perc =(float) i / c;
             Vector3 pos = interpolator.Interpolate(perc,true,true).position;
             Gizmos.DrawLine(pos, lastPosition);
             lastPosition = pos;
@@ -610,7 +601,7 @@ public class BSpline : MonoBehaviour
             Gizmos.DrawLine(c1, c3);
         }
         c2 = points[points.Length - 2].position;
-        c1 = points[points.Length-1].position; ;
+        c1 = points[points.Length-1].position;
         Gizmos.DrawLine(c1, c2);
     }
 

@@ -15,7 +15,6 @@ public abstract class BTrigger : MonoBehaviour
         Gizmos.color = Color.red;
         Collider col=gameObject.GetComponent<Collider>();
         System.Type t=col.GetType();
-        Vector3 size=Vector3.zero;
         Vector3 position=this.transform.position;
         if (t==typeof(SphereCollider))
         {

@@ -34,9 +34,9 @@ public class BTriggerListener : MonoBehaviour
             parameter[1]=time;
             Debug.Log("BVelocityTrigger "+speed);
             if (velocityTrigger.addSpeed){
-                SendMessage("AddSpeed",(object)parameter);
+                SendMessage("AddSpeed",parameter);
             }else{
-                SendMessage("SetSpeed", (object)parameter);
+                SendMessage("SetSpeed", parameter);
             }
             
         }else if (col.gameObject.tag=="pBridgeTrigger"){
@@ -47,9 +47,9 @@ public class BTriggerListener : MonoBehaviour
             // "end" send a message.
             BSplineBridge bridge=col.transform.parent.gameObject.GetComponent<BSplineBridge>();
             if (col.gameObject.name=="start"){
-                SendMessage("SetStartBridge", (object)bridge);
+                SendMessage("SetStartBridge", bridge);
             }else if (col.gameObject.name=="end"){
-                SendMessage("SetEndBridge", (object)bridge);
+                SendMessage("SetEndBridge", bridge);
             }
         }else if (col.gameObject.tag=="pBridgeAdvisorTrigger"){
             if (!interceptAdvisor){

@@ -16,7 +16,7 @@ public class NGUIHUD : BHUD {
     {
         sprite = GetComponent<UISprite>();
         // Turned once so the fill begins at startAngle; calling Setup again would turn it again.
-        sprite.transform.Rotate(new Vector3(0, 0, 1), -startAngle);
+        sprite.transform.Rotate(Vector3.forward, -startAngle);
 
 
         lenAngle = endAngle - startAngle;
