@@ -38,7 +38,7 @@ public class BInputController : MonoBehaviour
     }
 
 
-    void RemoveToDictionary(string id, BInputController valore)
+    void RemoveFromDictionary(string id, BInputController valore)
     {
         if (dictionary.ContainsKey(id) && dictionary[id] == valore)
         {
@@ -55,7 +55,7 @@ public class BInputController : MonoBehaviour
 
     public void UnRegister()
     {
-        RemoveToDictionary(instanceName, this);
+        RemoveFromDictionary(instanceName, this);
     }
 
 

@@ -557,8 +557,8 @@ public class BSplineInterpolator
 		}
 	}
 
-	private bool CompareVectors(ref Vector3 vectorOne, ref Vector3 vectorTwo, float percentageDifferenceAllowed = 0.01f)
+	private bool CompareVectors(ref Vector3 vectorOne, ref Vector3 vectorTwo, float maxDistance = 0.01f)
 	{
-		return (vectorOne - vectorTwo).magnitude <= percentageDifferenceAllowed;
+		return (vectorOne - vectorTwo).magnitude <= maxDistance;
 	}
 }

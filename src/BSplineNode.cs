@@ -88,9 +88,9 @@ public class BSplineNode : MonoBehaviour
     }
 
     //Get the control nodes positions
-    public Vector3 GetControlPosition(int num){
+    public Vector3 GetControlPosition(int index){
         if (controlNodeActive){
-            return ctrlNode[num].transform.position;
+            return ctrlNode[index].transform.position;
         }else{
             // Without controls this returns the origin, so gizmos are drawn there.
             return Vector3.zero;
@@ -98,9 +98,9 @@ public class BSplineNode : MonoBehaviour
     }
 
     //Get the control nodes splinePoints
-    public SplinePoint GetControlSplinePoint(int num){
+    public SplinePoint GetControlSplinePoint(int index){
         if (controlNodeActive){
-            return ctrlNode[num].GetComponent<BSplineController>().splinePoint;
+            return ctrlNode[index].GetComponent<BSplineController>().splinePoint;
         } else {
             return new SplinePoint();
         }

@@ -26,9 +26,9 @@ public class NGUIHUD : BHUD {
     protected override void UpdateGUI()
     {
 
-        float temp = perc * lenAngle;
+        float fillAngle = perc * lenAngle;
         // Example: span 320 degrees and perc 0.5 give 160 degrees, a fill of about 0.444.
-        float fillamount = temp / 360.0f;
+        float fillamount = fillAngle / 360.0f;
 
         sprite.fillAmount = fillamount;
 
